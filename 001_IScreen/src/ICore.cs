@@ -27,10 +27,10 @@ namespace IScreen
         /// The asynchronous overloads return an IAsyncResult to wait on or poll; the synchronous
         /// ones return nothing.
         /// </summary>
-        IAsyncResult RunAsync(Delegate d, object[] args);
+        IAsyncResult RunAsync(Delegate d, params object[] args);
         IAsyncResult RunAsync(Delegate d);
         void RunSync(Delegate d);
-        void RunSync(Delegate d, object[] args);
+        void RunSync(Delegate d, params object[] args);
 
     }
 

@@ -3,13 +3,13 @@ using System;
 namespace IScreen
 {
     /// <summary>
-    /// Ordered from most to least severe: Error is 0, Info is 1 and Debug is 2.
+    /// Ordered from most to least severe: ERROR is 0, INFO is 1 and DEBUG is 2.
     /// </summary>
     public enum LogSeverity
     {
-        Error,
-        Info,
-        Debug
+        ERROR,
+        INFO,
+        DEBUG
     }
     /// <summary>
     /// 日志接口

@@ -211,7 +211,7 @@ namespace IScreen
                     {
                         loadedArray[c++] = ex;
                     }
-                    LoaderEventArgs args = new LoaderEventArgs(LoaderType.LOAD, loadedArray);
+                    LoaderEventArgs args = new LoaderEventArgs(LoaderType.Load, loadedArray);
                     HandleEvent(this, args);
                 }
             }
@@ -253,7 +253,7 @@ namespace IScreen
                     }
                 }
                 // Fire unload event.
-                HandleEvent(this, new LoaderEventArgs(LoaderType.UNLOAD, unloaded));
+                HandleEvent(this, new LoaderEventArgs(LoaderType.Unload, unloaded));
                 // Release extension entries.
                 foreach (CoreEntry entry in entries)
                 {

@@ -8,12 +8,13 @@ namespace IScreen.Event
     public enum LoaderType
     {
         Load,
-        Unload
+        Unload,
+        Application
     }
     public enum DisplayType
     {
-        Hide,
-        Show
+        HIDE,
+        SHOW
     }
 
     /// <summary>
@@ -45,7 +46,8 @@ namespace IScreen.Event
         /// <summary>
         /// 照片捕获相关事件，将使用CameraEventArgs。
         /// </summary>
-        Camera
+        Camera,
+        Face
     }
     /// <summary>
     /// Upload and download each have a start and a stop state, four states in all.

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IScreen.Tests
+{
+    /// <summary>
+    /// The program as its start joins it: settings, the main form with its panels, the extensions
+    /// loaded from the test's own folder, and the form shown. Each kiosk works in a folder of its own.
+    /// </summary>
+    public class Kiosk : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "iscreen-" + Guid.NewGuid().ToString("N"));
+        public readonly string Content;
+        public readonly string LogFile;
+        public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
+        public MainForm Form;
+
+        public Kiosk(LogSeverity severity = LogSeverity.INFO, bool trace = false)
+        {
+            Content = Path.Combine(Dir, "CONTENT") + "/";
+            LogFile = Path.Combine(Dir, "IScreen.log");
+            Directory.CreateDirectory(Content);
+            Properties[CoreLog.CORE_LOG_FILE] = LogFile;
+            Properties[CoreLog.CORE_LOG_SEVERITY] = severity;
+            Properties[CoreLog.CORE_LOG_TRACE] = trace;
+            Properties[CoreSystem.CORE_SYSTEM_DIR] = AppDomain.CurrentDomain.BaseDirectory;
+            Properties["FileRootDir"] = Content;
+        }
+
+        public Kiosk Start()
+        {
+            Form = new MainForm(Properties);
+            Form.Show();
+            Pump();
+            return this;
+        }
+
+        public CoreSystem Core
+        {
+            get { return Form.Core; }
+        }
+
+        /// <summary>
+        /// Runs what the extensions queued on the form (RunAsync) for the given time.
+        /// </summary>
+        public void Pump(int milliseconds = 300)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            } while (DateTime.Now < end);
+        }
+
+        /// <summary>
+        /// The log as written so far, read beside the open writer.
+        /// </summary>
+        public string Log()
+        {
+            using (FileStream stream = new FileStream(LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Form != null && !Form.IsDisposed)
+            {
+                Form.Close();
+                Form.Dispose();
+            }
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+        }
+    }
+}
