@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using IScreen.Event;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,6 +58,43 @@ namespace IScreen.Tests
                 Application.DoEvents();
                 Thread.Sleep(10);
             } while (DateTime.Now < end);
+        }
+
+        /// <summary>
+        /// Every event the core routes from now on.
+        /// </summary>
+        public List<ModuleEventArgs> Listen()
+        {
+            List<ModuleEventArgs> events = new List<ModuleEventArgs>();
+            Core.OnEvent += (source, args) => events.Add(args);
+            return events;
+        }
+
+        /// <summary>
+        /// The visible control of that type with that text anywhere on the form.
+        /// </summary>
+        public T Find<T>(string text, Control parent = null) where T : Control
+        {
+            foreach (Control control in (parent ?? Form).Controls)
+            {
+                if (control is T && control.Visible && control.Text == text)
+                    return (T)control;
+                T found = Find<T>(text, control);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Presses a key as a user does, then lets the form run what it queued.
+        /// </summary>
+        public void Press(string text)
+        {
+            Button key = Find<Button>(text);
+            Assert.True(key != null, "no key " + text);
+            key.PerformClick();
+            Pump(100);
         }
 
         /// <summary>
