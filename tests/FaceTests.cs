@@ -14,7 +14,7 @@ namespace IScreen.Tests
         /// A 160 x 160 frame on a plain blue ground, with a skin-coloured oval at 40,30 of 80 x 100
         /// when asked.
         /// </summary>
-        public static void DrawFrame(string file, bool face)
+        internal static void DrawFrame(string file, bool face)
         {
             using (Bitmap frame = new Bitmap(160, 160))
             using (Graphics graphics = Graphics.FromImage(frame))

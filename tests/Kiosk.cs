@@ -4,9 +4,8 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using IScreen.Event;
+using Mono.Data.Sqlite;
 using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace IScreen.Tests
 {
@@ -22,16 +21,31 @@ namespace IScreen.Tests
         public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
         public MainForm Form;
 
+        public readonly string Backup;
+        public readonly string Database;
+
         public Kiosk(LogSeverity severity = LogSeverity.INFO, bool trace = false)
         {
+            string output = AppDomain.CurrentDomain.BaseDirectory;
             Content = Path.Combine(Dir, "CONTENT") + "/";
+            Backup = Path.Combine(Dir, "BACKUP") + "/";
             LogFile = Path.Combine(Dir, "IScreen.log");
+            Database = Content + "COFFEE.DB";
             Directory.CreateDirectory(Content);
+            Directory.CreateDirectory(Backup);
+            // The shipped content and a database made from the shipped schema.
+            foreach (string file in Directory.GetFiles(Path.Combine(output, "CONTENT")))
+                System.IO.File.Copy(file, Content + Path.GetFileName(file));
+            Sql(System.IO.File.ReadAllText(Path.Combine(output, "schema.sql")));
             Properties[CoreLog.CORE_LOG_FILE] = LogFile;
             Properties[CoreLog.CORE_LOG_SEVERITY] = severity;
             Properties[CoreLog.CORE_LOG_TRACE] = trace;
             Properties[CoreSystem.CORE_SYSTEM_DIR] = AppDomain.CurrentDomain.BaseDirectory;
             Properties["FileRootDir"] = Content;
+            Properties["CoffeeDatabaseFile"] = Database;
+            Properties["BackupSourceDir"] = Content;
+            Properties["BackupTargetDir"] = Backup;
+            Properties["BackupTimeSpan"] = 120;
         }
 
         public Kiosk Start()
@@ -61,6 +75,25 @@ namespace IScreen.Tests
         }
 
         /// <summary>
+        /// Runs SQL on the kiosk's database with the given parameters (@p0, @p1, ...); a query
+        /// gives its first value.
+        /// </summary>
+        public object Sql(string sql, params object[] values)
+        {
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + Database))
+            {
+                connection.Open();
+                using (SqliteCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++)
+                        command.Parameters.AddWithValue("@p" + i, values[i]);
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
+        /// <summary>
         /// Every event the core routes from now on.
         /// </summary>
         public List<ModuleEventArgs> Listen()
@@ -71,13 +104,13 @@ namespace IScreen.Tests
         }
 
         /// <summary>
-        /// The visible control of that type with that text anywhere on the form.
+        /// The visible control of that type with that text (any text for null) anywhere on the form.
         /// </summary>
         public T Find<T>(string text, Control parent = null) where T : Control
         {
             foreach (Control control in (parent ?? Form).Controls)
             {
-                if (control is T && control.Visible && control.Text == text)
+                if (control is T && control.Visible && (text == null || control.Text == text))
                     return (T)control;
                 T found = Find<T>(text, control);
                 if (found != null)

@@ -31,6 +31,8 @@ namespace IScreen
             Controls.Add(top);
             AddPanel("HEADING", top, DockStyle.Fill, 0);
             AddPanel("VIDEO", top, DockStyle.Right, 160);
+            // The extensions' RunAsync (BeginInvoke) needs the window handle, from loading on.
+            CreateHandle();
             core.LoadExtensions();
         }
 
@@ -58,10 +60,17 @@ namespace IScreen
             core.HandleEvent(core, new LoaderEventArgs(LoaderType.Application, new ICoreExtension[0]));
         }
 
-        protected override void OnFormClosed(FormClosedEventArgs e)
+        /// <summary>
+        /// Disposes the core when the form closes; Mono's Application.Exit raises FormClosing but
+        /// not FormClosed.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            core.Dispose();
-            base.OnFormClosed(e);
+            base.OnFormClosing(e);
+            if (!e.Cancel)
+            {
+                core.Dispose();
+            }
         }
     }
 }

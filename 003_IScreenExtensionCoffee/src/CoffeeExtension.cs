@@ -656,7 +656,7 @@ namespace IScreen.Extension.Coffee
                 // 100 of 100 fills the bar so the failure shows as a finished run.
                 core.RunSync(new Updater(Update), 100, 100, "Backup failed, no files copied.", true);
             }
-            // STOP follows START on both the success and the failure path.
+            // StopUpload follows StartUpload on both the success and the failure path.
             core.RunSync(new Runner(StopBackup));
         }
         
@@ -686,12 +686,12 @@ namespace IScreen.Extension.Coffee
 
         private void StartBackup()
         {
-            core.FireEvent(new SyncEventArgs(SyncType.START));
+            core.FireEvent(new SyncEventArgs(SyncType.StartUpload));
         }
 
         private void StopBackup()
         {
-            core.FireEvent(new SyncEventArgs(SyncType.STOP));
+            core.FireEvent(new SyncEventArgs(SyncType.StopUpload));
         }
 
         private delegate void Runner();

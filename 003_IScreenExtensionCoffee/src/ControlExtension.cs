@@ -99,7 +99,7 @@ namespace IScreen.Extension.Coffee
 				}
 			}
 			// Reached for a foreign prefix or an unknown name; the caller gets null.
-			core.Log.Log(LogSeverity.Info, "Could not fetch resource \"" + url + "\"");
+			core.Log.Log(LogSeverity.INFO, "Could not fetch resource \"" + url + "\"");
 			return null;
 	    }
 	    
@@ -156,17 +156,17 @@ namespace IScreen.Extension.Coffee
 	    		}
 	       } else if(args.EventType == EventType.Sync) {
 	    		SyncEventArgs syncArgs = (SyncEventArgs) args;
-	    		if(syncArgs.SyncType == SyncType.Started) {
+	    		if(syncArgs.SyncType == SyncType.StartUpload) {
 	    			// Set first, so that menu actions arriving during the backup are dropped.
 	    			backup = true;
 	    			ResetStatus();
 	    			control.ShowContent(PANEL_HEADING, HeadingLabelExtension.CONTENT_TYPE, HeadingLabelExtension.CONTENT_TYPE + ":Backup");
 	    			control.ShowContent(PANEL_MAIN, BackupExtension.CONTENT_TYPE, null);
-	    		} else if(syncArgs.SyncType == SyncType.Stopped) {
+	    		} else if(syncArgs.SyncType == SyncType.StopUpload) {
 	    			// Nothing is redrawn here; the backup screen stays until the next menu action.
 	    			backup = false;
 	    		}
-	    	} else if(args.EventType == Face.EventType.Face && args is FaceEventArgs) {
+	    	} else if(args.EventType == EventType.Face && args is FaceEventArgs) {
 	    		FaceEventArgs faceArgs = (FaceEventArgs) args;
 	    		// A null or empty face list leaves the screen as it is.
 	    		if(faceArgs.Faces != null && faceArgs.Faces.Length >0 ) {

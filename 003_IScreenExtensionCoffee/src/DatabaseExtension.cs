@@ -79,12 +79,12 @@ namespace IScreen.Extension.Coffee {
     private void HandleEvent(Object source, ModuleEventArgs args) {
       // The database is closed for the length of a sync and reopened when it ends. Fetches made in
       // between return null.
-      if (args != null && args.EventType == EventType.SYNC) {
+      if (args != null && args.EventType == EventType.Sync) {
         SyncEventArgs argsSync = (SyncEventArgs) args;
-        if (argsSync.SyncType == SyncType.START) {
+        if (argsSync.SyncType == SyncType.StartUpload) {
           Close();
         }
-        if (argsSync.SyncType == SyncType.END) {
+        if (argsSync.SyncType == SyncType.StopUpload) {
           Open();
         }
       }
@@ -94,7 +94,7 @@ namespace IScreen.Extension.Coffee {
      * Method that unregisters the module.
      */
     public void Release() {
-      // Unsubscribes before closing, so a late sync END cannot reopen the connection after
+      // Unsubscribes before closing, so a late StopUpload cannot reopen the connection after
       // release.
       core.OnEvent -= HandleEvent;
       Close();
