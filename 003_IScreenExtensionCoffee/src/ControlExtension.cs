@@ -119,7 +119,8 @@ namespace IScreen.Extension.Coffee
 	    }
 	    
 	    /// <summary>
-	    /// While a backup runs, loader and menu actions are ignored. Sync and face events are still
+	    /// While a backup runs, loader and menu actions are ignored; the pages they queue check again
+	    /// when they run, since a backup may start in between. Sync and face events are still
 	    /// handled, and every event, of any type, is still forwarded to the current wizard at the
 	    /// end.
 	    /// </summary>
@@ -184,6 +185,7 @@ namespace IScreen.Extension.Coffee
 		}
 	    
 	    private void StartBooking() {
+    		if(backup) return;
     		ResetStatus();
     		// Replacing the wizard drops the previous one together with its selected user.
     		wizard = new BookingWizard(core, control, repository);
@@ -191,18 +193,21 @@ namespace IScreen.Extension.Coffee
 		}
 	    
 	    private void StartPayment() {
+    		if(backup) return;
     		ResetStatus();
     		wizard = new PaymentWizard(core, control, repository);
     		wizard.Start();
 	    }
 	    
 	    private void StartShopping() {
+    		if(backup) return;
     		ResetStatus();
     		wizard = new ShoppingWizard(core, control, repository);
     		wizard.Start();
 	    }
 	    
 	    private void StartCleaning() {
+    		if(backup) return;
     		ResetStatus();
     		wizard = new CleaningWizard(core, control, repository);
     		wizard.Start();
@@ -213,6 +218,7 @@ namespace IScreen.Extension.Coffee
 	    }
 	    
 	    private void StartGuidelines() {
+	    	if(backup) return;
 	    	// Cleared so that later events no longer reach the task that was left.
 	    	wizard = null;
 	    	ResetStatus();

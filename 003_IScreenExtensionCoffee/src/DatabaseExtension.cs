@@ -323,8 +323,10 @@ namespace IScreen.Extension.Coffee {
               reader.Close();
               selectQuery.CommandText = "SELECT SUM(AMOUNT) FROM PRICES, BOOKINGS WHERE PRICES.ID = BOOKINGS.PID";
               reader = selectQuery.ExecuteReader();
+              // Without bookings the balances are the payments.
+              shopping.balances = shopping.payments;
               if (reader.Read() && !reader.IsDBNull(0)) {
-                shopping.balances = shopping.payments - reader.GetDecimal(0);
+                shopping.balances -= reader.GetDecimal(0);
               }
               reader.Close();
               // Cash expected in the register. Example: deposits 50, payments 120, shopping 80
