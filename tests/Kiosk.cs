@@ -4,6 +4,8 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using IScreen.Event;
+using IScreen.Extension.Coffee;
+using IScreen.Extension.File;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -19,10 +21,9 @@ namespace IScreen.Tests
         public readonly string Content;
         public readonly string LogFile;
         public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
-        public MainForm Form;
-
         public readonly string Backup;
         public readonly string Database;
+        public MainForm Form;
 
         public Kiosk(LogSeverity severity = LogSeverity.INFO, bool trace = false)
         {
@@ -40,12 +41,12 @@ namespace IScreen.Tests
             Properties[CoreLog.CORE_LOG_FILE] = LogFile;
             Properties[CoreLog.CORE_LOG_SEVERITY] = severity;
             Properties[CoreLog.CORE_LOG_TRACE] = trace;
-            Properties[CoreSystem.CORE_SYSTEM_DIR] = AppDomain.CurrentDomain.BaseDirectory;
-            Properties["FileRootDir"] = Content;
-            Properties["CoffeeDatabaseFile"] = Database;
-            Properties["BackupSourceDir"] = Content;
-            Properties["BackupTargetDir"] = Backup;
-            Properties["BackupTimeSpan"] = 120;
+            Properties[CoreSystem.CORE_SYSTEM_DIR] = output;
+            Properties[FileExtension.PROP_ROOT_DIR] = Content;
+            Properties[DatabaseExtension.PROP_DATABASE_FILE] = Database;
+            Properties[BackupExtension.PROP_SOURCE_DIR] = Content;
+            Properties[BackupExtension.PROP_TARGET_DIR] = Backup;
+            Properties[BackupExtension.PROP_TIME_SPAN] = 120;
         }
 
         public Kiosk Start()

@@ -133,7 +133,7 @@ namespace IScreen.Tests
         {
             using (Kiosk kiosk = Kitchen())
             {
-                kiosk.Properties["BackupTimeSpan"] = 0;
+                kiosk.Properties[BackupExtension.PROP_TIME_SPAN] = 0;
                 kiosk.Start();
                 kiosk.Press("Cleaning");
                 Assert.Null(kiosk.Find<Label>("Select type ..."));
@@ -151,7 +151,7 @@ namespace IScreen.Tests
             using (Kiosk kiosk = new Kiosk())
             {
                 Directory.Delete(kiosk.Backup);
-                kiosk.Properties["BackupTimeSpan"] = 0;
+                kiosk.Properties[BackupExtension.PROP_TIME_SPAN] = 0;
                 kiosk.Start();
                 Assert.NotNull(WaitFor(kiosk, "Backup failed, 0 files copied."));
             }

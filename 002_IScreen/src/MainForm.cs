@@ -56,7 +56,7 @@ namespace IScreen
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            // The extensions draw once the window handle exists (RunAsync needs it).
+            // The extensions draw their pages once the form is shown.
             core.HandleEvent(core, new LoaderEventArgs(LoaderType.Application, new ICoreExtension[0]));
         }
 
