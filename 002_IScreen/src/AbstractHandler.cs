@@ -130,7 +130,12 @@ namespace IScreen
         }
         public void FireEvent(IScreen.Event.ModuleEventArgs args)
         {
-            if (args == null)
+            if (!registered)
+            {
+                core.Log.Log(extension, LogSeverity.ERROR,
+                    "Received fire event without registration.");
+            }
+            else if (args == null)
             {
                 core.Log.Log(extension, LogSeverity.ERROR, 
                     "Received an empty event invocation.");

@@ -392,11 +392,12 @@ namespace IScreen
                                         break;
                                     }
                                 }
-                                // No useful extension exist, create a new ContentEntry
-                                contents[id] = new ContentEntry(cex, type, url);
                                 try
                                 {
                                     cex.ShowContent(panels[id], url);
+                                    // No useful extension exist, create a new ContentEntry; only
+                                    // content that was shown is recorded.
+                                    contents[id] = new ContentEntry(cex, type, url);
                                     HandleEvent(this, new DisplayEventArgs(DisplayType.SHOW, id, type, url));
                                     return;
                                 }
