@@ -58,7 +58,10 @@ namespace IScreen.Tests
                 Assert.NotNull(kiosk.Find<Label>("Ada\nLovelace"));
                 Assert.NotNull(kiosk.Find<Label>("Balance: " + Money(0m)));
                 Assert.NotNull(kiosk.Find<Label>("Deposit: " + Money(10m)));
+                Label heading = kiosk.Find<Label>("Type");
                 kiosk.Press("Espresso\r\n(" + Money(1.50m) + ")");
+                // The refreshed account disposes the rows it replaces.
+                Assert.True(heading.IsDisposed);
                 Assert.Equal(1L, Count(kiosk, "BOOKINGS"));
                 Assert.Equal(2L, kiosk.Sql("SELECT PID FROM BOOKINGS WHERE UID = 1"));
                 Assert.NotNull(kiosk.Find<Label>("Drink booked ..."));

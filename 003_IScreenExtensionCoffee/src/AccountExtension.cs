@@ -94,12 +94,15 @@ namespace IScreen.Extension.Coffee {
           imageObj = repository.FetchResource(FileExtension.RESOURCE_TYPE + "://" + "user.png");
         }
         if (imageObj != null && imageObj is System.IO.Stream) {
-          Image image = new Bitmap((System.IO.Stream) imageObj);
+          // A copy, since a bitmap read from a stream needs that stream for as long as it lives.
+          Image source = new Bitmap((System.IO.Stream) imageObj);
+          Image image = new Bitmap(source);
+          source.Dispose();
           ((System.IO.Stream) imageObj).Close();
           accountPanel.AccountImage = image;
         }
         // Removes the previous rows so repeated updates do not append.
-        accountPanel.AccountBookings.Controls.Clear();
+        Views.Clear(accountPanel.AccountBookings);
         Label heading1 = new Label();
         heading1.Font = new Font(heading1.Font.FontFamily, 10, FontStyle.Bold);
         heading1.Text = "Type";
@@ -138,7 +141,7 @@ namespace IScreen.Extension.Coffee {
             break;
           }
         }
-        accountPanel.AccountPayments.Controls.Clear();
+        Views.Clear(accountPanel.AccountPayments);
         Label header1 = new Label();
         header1.Font = new Font(header1.Font.FontFamily, 10, FontStyle.Bold);
         header1.Text = "Date";

@@ -136,7 +136,11 @@ namespace IScreen.Extension.Coffee
                         Object imageResource = repository.FetchResource(FileExtension.RESOURCE_TYPE + "://" + data.Image);
                         if (imageResource != null && imageResource is Stream)
                         {
-                            image = new Bitmap((Stream)imageResource);
+                            // A copy, since a bitmap read from a stream needs that stream for
+                            // as long as it lives.
+                            Image source = new Bitmap((Stream)imageResource);
+                            image = new Bitmap(source);
+                            source.Dispose();
                             ((Stream)imageResource).Close();
                         }
                         ImageButton button = new ImageButton(data.Id, data.Text, image);
@@ -323,7 +327,7 @@ namespace IScreen.Extension.Coffee
             Object resource = repository.FetchResource(url);
             if (resource != null && resource is LinkedList<CleaningData>)
             {
-                cleaningPanel.CleaningsPanel.Controls.Clear();
+                Views.Clear(cleaningPanel.CleaningsPanel);
                 Label typeLabel = new Label();
                 typeLabel.Font = new Font(typeLabel.Font.FontFamily, 10, FontStyle.Bold);
                 typeLabel.Text = "Type";
@@ -452,7 +456,7 @@ namespace IScreen.Extension.Coffee
                 shoppingPanel.Payments = data.payments;
                 shoppingPanel.Deposits = data.deposits;
                 shoppingPanel.Shopping = data.shopping;
-                shoppingPanel.ShoppingsPanel.Controls.Clear();
+                Views.Clear(shoppingPanel.ShoppingsPanel);
                 // Each purchase adds three cells: product, quantity and value. There is no row
                 // limit here.
                 foreach (ShoppingsData sdata in data.shoppings)

@@ -228,6 +228,21 @@ namespace IScreen.Extension.Coffee
             return picture;
         }
 
+        /// <summary>
+        /// Empties a table, disposing its labels and their fonts, which each label has its own of.
+        /// </summary>
+        internal static void Clear(TableLayoutPanel table)
+        {
+            while (table.Controls.Count > 0)
+            {
+                Control label = table.Controls[0];
+                Font font = label.Font;
+                // Disposing a control also takes it out of the table.
+                label.Dispose();
+                font.Dispose();
+            }
+        }
+
         internal static TableLayoutPanel Table(Control parent, int x, int y, int width, int columns, int rows)
         {
             TableLayoutPanel table = new TableLayoutPanel();

@@ -15,7 +15,7 @@ namespace IScreen.Extension.Coffee
         private const int MOUSEEVENTF_LEFTUP = 0x4;
         private const int MOUSEEVENTF_MOVE = 0x0001;
 
-        [DllImport("user32.dll", CharSet = CharSet.Auto, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("user32.dll", CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
         private static extern void SetCursorPos(int dx, int dy);
 
         /// <summary>

@@ -363,11 +363,12 @@ namespace IScreen.Extension.Coffee {
               // is logged, and the method returns null.
               int uid = Int32.Parse(parts[0]);
               int pid = Int32.Parse(parts[1]);
-              OleDbCommand updateCommand = connection.CreateCommand();
-              updateCommand.CommandText = "INSERT INTO BOOKINGS (UID, PID) VALUES (" + uid + ", " + pid + ")";
-              int rows = updateCommand.ExecuteNonQuery();
-              // Returns true only if exactly one row was inserted.
-              return rows == 1;
+              using (OleDbCommand updateCommand = connection.CreateCommand()) {
+                updateCommand.CommandText = "INSERT INTO BOOKINGS (UID, PID) VALUES (" + uid + ", " + pid + ")";
+                int rows = updateCommand.ExecuteNonQuery();
+                // Returns true only if exactly one row was inserted.
+                return rows == 1;
+              }
             }
             catch (Exception e) {
               core.Log.Log(LogSeverity.ERROR, "Failure adding booking.");
@@ -382,11 +383,12 @@ namespace IScreen.Extension.Coffee {
               // Parsing here and the string concatenation below both use the current culture, so
               // the decimal separator reaching the database follows that culture.
               decimal amount = decimal.Parse(parts[1]);
-              OleDbCommand updateCommand = connection.CreateCommand();
-              // The caller receives the result boxed as bool.
-              updateCommand.CommandText = "INSERT INTO PAYMENTS (UID, AMOUNT) VALUES (" + uid + ", '" + amount + "')";
-              int rows = updateCommand.ExecuteNonQuery();
-              return rows == 1;
+              using (OleDbCommand updateCommand = connection.CreateCommand()) {
+                // The caller receives the result boxed as bool.
+                updateCommand.CommandText = "INSERT INTO PAYMENTS (UID, AMOUNT) VALUES (" + uid + ", '" + amount + "')";
+                int rows = updateCommand.ExecuteNonQuery();
+                return rows == 1;
+              }
             }
             catch (Exception e) {
               core.Log.Log(LogSeverity.ERROR, "Failure adding payment.");
@@ -402,10 +404,11 @@ namespace IScreen.Extension.Coffee {
               // QUANTITY.
               decimal quantity = decimal.Parse(parts[1]);
               decimal amount = decimal.Parse(parts[2]);
-              OleDbCommand updateCommand = connection.CreateCommand();
-              updateCommand.CommandText = "INSERT INTO SHOPPINGS (DID, AMOUNT, QUANTITY) VALUES (" + did + ", '" + amount + "', '" + quantity + "')";
-              int rows = updateCommand.ExecuteNonQuery();
-              return rows == 1;
+              using (OleDbCommand updateCommand = connection.CreateCommand()) {
+                updateCommand.CommandText = "INSERT INTO SHOPPINGS (DID, AMOUNT, QUANTITY) VALUES (" + did + ", '" + amount + "', '" + quantity + "')";
+                int rows = updateCommand.ExecuteNonQuery();
+                return rows == 1;
+              }
             }
             catch (Exception e) {
               core.Log.Log(LogSeverity.ERROR, "Failure adding supply.");
@@ -416,11 +419,12 @@ namespace IScreen.Extension.Coffee {
             try {
               String currentUrl = url.Substring(("CLEAN=").Length);
               int type = Int32.Parse(currentUrl);
-              OleDbCommand updateCommand = connection.CreateCommand();
-              // Only TYPE is supplied; TIME is left to the table.
-              updateCommand.CommandText = "INSERT INTO CLEANINGS (TYPE) VALUES (" + type + ")";
-              int rows = updateCommand.ExecuteNonQuery();
-              return rows == 1;
+              using (OleDbCommand updateCommand = connection.CreateCommand()) {
+                // Only TYPE is supplied; TIME is left to the table.
+                updateCommand.CommandText = "INSERT INTO CLEANINGS (TYPE) VALUES (" + type + ")";
+                int rows = updateCommand.ExecuteNonQuery();
+                return rows == 1;
+              }
             }
             catch (Exception e) {
               core.Log.Log(LogSeverity.ERROR, "Failure adding cleaning.");

@@ -59,6 +59,10 @@ namespace IScreen.Extension.Coffee
 				{
 					text = "Failure while reading content.";
 				}
+				finally
+				{
+					((Stream) content).Close();
+				}
  			} else {
  				text = "Content not found.";
  			}
@@ -99,12 +103,18 @@ namespace IScreen.Extension.Coffee
  				// target and method.
  				panel.Resize -= new EventHandler(ResizeControl);
  				panel.Controls.Remove(box);
+ 				box.Dispose();
  				box = null;
  			}
  		}
  		
  		private void UpdateControl(string text) {
- 			box.Rtf = text; 			
+ 			// Text that is not rich text, such as the messages above, is shown as it is.
+ 			try {
+ 				box.Rtf = text;
+ 			} catch (ArgumentException) {
+ 				box.Text = text;
+ 			}
  		}
 	}
 }

@@ -41,7 +41,7 @@ namespace System.Data.OleDb
         }
     }
 
-    public class OleDbCommand
+    public class OleDbCommand : IDisposable
     {
         private readonly SqliteCommand command;
 
