@@ -18,6 +18,8 @@ namespace IScreen.Tests
                 Assert.Equal(6, kiosk.Core.GetPanels().Count);
                 Assert.Contains("Loading extension FileExtension.", kiosk.Log());
 
+                // Fetched again while the first stream is still open.
+                using (Stream first = (Stream)kiosk.Core.FetchResource("FILE", "file://note.txt"))
                 using (StreamReader reader = new StreamReader((Stream)kiosk.Core.FetchResource("FILE", "file://note.txt")))
                     Assert.Equal("relative", reader.ReadToEnd());
                 using (StreamReader reader = new StreamReader((Stream)kiosk.Core.FetchResource("file", "file:///" + absolute)))

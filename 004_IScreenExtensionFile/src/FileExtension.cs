@@ -46,7 +46,7 @@ namespace IScreen.Extension.File
                 core.Log.Log(LogSeverity.ERROR, "Failed to load "+url+".");
                 return null;
             }
-            return new FileStream(url, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
+            return new FileStream(url, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
     }
 }
