@@ -45,7 +45,7 @@ namespace IScreen
         /// <param name="message">Event message.</param>
         public void Log(IModule module, LogSeverity severity, String message)
         {
-            if (Log(severity))
+            if (IsLogged(severity))
             {
                 // Null messages or modules are ignored instead of throwing.
                 if (message != null && module != null)
@@ -62,7 +62,7 @@ namespace IScreen
         /// <param name="e">Event exception.</param>
         public void Log(IModule module, LogSeverity severity, Exception e)
         {
-            if (Log(severity))
+            if (IsLogged(severity))
             {
                 if (e != null && module != null)
                 {
@@ -84,8 +84,8 @@ namespace IScreen
             {
                 // Each line of a multi-line message, such as a stack trace, becomes its own log
                 // line with its own prefix; blank lines are dropped.
-                String[] splat = message.Split(new String[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < splat.Length; i++)
+                String[] lines = message.Split(new String[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < lines.Length; i++)
                 {
                     log.Write(DateTime.Now.ToShortDateString());
                     log.Write(":");
@@ -106,7 +106,7 @@ namespace IScreen
                     log.Write(":");
                     log.Write(module.Name);
                     log.Write(" ");
-                    log.WriteLine(splat[i]);
+                    log.WriteLine(lines[i]);
                     // Flushed per line so the file is complete even if the process ends without
                     // Close.
                     log.Flush();
@@ -117,7 +117,7 @@ namespace IScreen
         /// The configured level is a threshold: DEBUG passes all, INFO passes INFO and ERROR, ERROR
         /// passes only ERROR, and any other value logs nothing.
         /// </summary>
-        private Boolean Log(LogSeverity s)
+        private Boolean IsLogged(LogSeverity s)
         {
             switch (severity)
             {

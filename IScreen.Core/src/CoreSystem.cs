@@ -207,9 +207,9 @@ namespace IScreen
                 {
                     ICoreExtension[] loadedArray = new ICoreExtension[loaded.Count];
                     int c = 0;
-                    foreach (ICoreExtension ex in loaded)
+                    foreach (ICoreExtension extension in loaded)
                     {
-                        loadedArray[c++] = ex;
+                        loadedArray[c++] = extension;
                     }
                     LoaderEventArgs args = new LoaderEventArgs(LoaderType.Load, loadedArray);
                     HandleEvent(this, args);

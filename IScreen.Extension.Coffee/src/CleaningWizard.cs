@@ -64,14 +64,14 @@ namespace IScreen.Extension.Coffee
         {
             if (args.EventType == EventType.Action)
             {
-                ActionEventArgs aaa = (ActionEventArgs)args;
-                if (aaa.Content.Equals(ImageButtonGridExtension.CONTENT_TYPE,
+                ActionEventArgs actionArgs = (ActionEventArgs)args;
+                if (actionArgs.Content.Equals(ImageButtonGridExtension.CONTENT_TYPE,
                     StringComparison.OrdinalIgnoreCase))
                 {
                     // The button name becomes the cleaning type in the query, e.g. a button named
                     // 3 gives RESOURCE_TYPE + ":UPDATE:CLEAN=3".
                     object result = repository.FetchResource(DatabaseExtension.RESOURCE_TYPE + 
-                        ":UPDATE:CLEAN=" + aaa.Name);
+                        ":UPDATE:CLEAN=" + actionArgs.Name);
                     // Only a Boolean true counts as success; null, false or any other result
                     // leaves the status unchanged.
                     if ((result != null) && (result is Boolean) && ((Boolean)result))

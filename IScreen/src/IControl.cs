@@ -5,7 +5,7 @@ namespace IScreen
 	/// </summary>
 	public interface IControl
 	{
-        void ShowContent(string diplay, string type, string url);
+        void ShowContent(string id, string type, string url);
         void HideContent(string id);
 	}
 }
