@@ -25,15 +25,13 @@ namespace IScreen.Extension.Coffee
 			if(args != null && args.EventType == EventType.Action) {
 				ActionEventArgs actionArgs = (ActionEventArgs) args;
 				if(userId == -1 && actionArgs.Content.Equals(ImageButtonGridExtension.CONTENT_TYPE, StringComparison.OrdinalIgnoreCase)) {
-					String name = actionArgs.Name;
 					// A non-numeric name throws FormatException out of HandleEvent; nothing here
 					// catches it.
-					userId = Int32.Parse(name);
+					userId = Int32.Parse(actionArgs.Name);
 					control.ShowContent(ControlExtension.PANEL_STATUS, StatusLabelExtension.CONTENT_TYPE, StatusLabelExtension.CONTENT_TYPE + ":Select drink ...");
 					Update();
 				} else if(actionArgs.Content.Equals(ImageButtonGridExtension.CONTENT_TYPE, StringComparison.OrdinalIgnoreCase)) {
-					String name = actionArgs.Name;
-					int drinkId = Int32.Parse(name);
+					int drinkId = Int32.Parse(actionArgs.Name);
 					// For user 7 and drink 3, the url ends in ":UPDATE:BOOK=7&3".
 					object content = repository.FetchResource(DatabaseExtension.RESOURCE_TYPE + ":UPDATE:BOOK=" + userId + "&" + drinkId);
 					// Only a boxed true counts as success; otherwise the status keeps "Select

@@ -679,11 +679,11 @@ namespace IScreen.Extension.Coffee
                 backupPanel.Status = text;
                 if (done)
                 {
-                    backupPanel.Image = IScreen.Extension.Coffee.Properties.Resources.Backupoff;
+                    backupPanel.Image = Resource.Backupoff;
                 }
                 else
                 {
-                    backupPanel.Image = IScreen.Extension.Coffee.Properties.Resources.Backupon;
+                    backupPanel.Image = Resource.Backupon;
                 }
             }
         }

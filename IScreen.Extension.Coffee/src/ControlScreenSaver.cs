@@ -34,17 +34,14 @@ namespace IScreen.Extension.Coffee
         public static void Deactivate()
         {
             // Mausbewegung
-            int x, y;
             System.Drawing.Point p = Cursor.Position;
-            x = p.X;
-            y = Cursor.Position.Y;
             if (toggle)
             {
-                SetCursorPos(x, y+5);
+                SetCursorPos(p.X, p.Y+5);
             }
             else
             {
-                SetCursorPos(x, y-5);
+                SetCursorPos(p.X, p.Y-5);
             }
             toggle = !toggle;
         }

@@ -231,7 +231,7 @@ namespace IScreen.Extension.Coffee {
               core.Log.Log(LogSeverity.ERROR, e);
             }
           }
-          if (url.StartsWith(("USERACCOUNT="), StringComparison.OrdinalIgnoreCase)) {
+          if (url.StartsWith("USERACCOUNT=", StringComparison.OrdinalIgnoreCase)) {
             try {
               // A non-numeric id throws. The exception is caught and logged, and the method
               // returns null.
@@ -357,7 +357,7 @@ namespace IScreen.Extension.Coffee {
           url = url.Substring("UPDATE:".Length);
           if (url.StartsWith("BOOK=", StringComparison.OrdinalIgnoreCase)) {
             try {
-              String currentUrl = url.Substring(("BOOK=").Length);
+              String currentUrl = url.Substring("BOOK=".Length);
               String[] parts = currentUrl.Split('&');
               // Format is BOOK=<user id>&<price id>. A missing or non-numeric part throws, which
               // is logged, and the method returns null.
@@ -377,7 +377,7 @@ namespace IScreen.Extension.Coffee {
           }
           if (url.StartsWith("PAY=", StringComparison.OrdinalIgnoreCase)) {
             try {
-              String currentUrl = url.Substring(("PAY=").Length);
+              String currentUrl = url.Substring("PAY=".Length);
               String[] parts = currentUrl.Split('&');
               int uid = Int32.Parse(parts[0]);
               // Parsing here and the string concatenation below both use the current culture, so
@@ -397,7 +397,7 @@ namespace IScreen.Extension.Coffee {
           }
           if (url.StartsWith("SHOP=", StringComparison.OrdinalIgnoreCase)) {
             try {
-              String currentUrl = url.Substring(("SHOP=").Length);
+              String currentUrl = url.Substring("SHOP=".Length);
               String[] parts = currentUrl.Split('&');
               int did = Int32.Parse(parts[0]);
               // The URL gives quantity before amount, while the INSERT lists AMOUNT before
@@ -417,7 +417,7 @@ namespace IScreen.Extension.Coffee {
           }
           if (url.StartsWith("CLEAN=", StringComparison.OrdinalIgnoreCase)) {
             try {
-              String currentUrl = url.Substring(("CLEAN=").Length);
+              String currentUrl = url.Substring("CLEAN=".Length);
               int type = Int32.Parse(currentUrl);
               using (OleDbCommand updateCommand = connection.CreateCommand()) {
                 // Only TYPE is supplied; TIME is left to the table.

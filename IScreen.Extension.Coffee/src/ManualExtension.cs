@@ -53,7 +53,6 @@ namespace IScreen.Extension.Coffee
 					Stream stream = (Stream) content;
 					StreamReader reader = new StreamReader(stream);
 					text = reader.ReadToEnd();
-					stream.Close();
 				}
 				catch (IOException)
 				{
